@@ -397,6 +397,7 @@ public class XViewKit:XApp {
                     xDebug("StartDownloadFiles...(" + xhr.xdown.Length + " files)");
                 InitDownloadInfo();
                 xSet("sys_xdown_all",xhr.xdown.Length+"");
+                isDownloading = true;
                 xapp.StartCoroutine(DownloadAssets(xhr, 0));
             } else ParseXhr(xhr,false);
         }
