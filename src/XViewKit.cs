@@ -906,7 +906,7 @@ public class XViewKit:XApp {
         }
 		
 		if(url.StartsWith("submit://")) url = url.Substring(9);
-        xViewPost(xvcName,url,form,gameObject);
+        xViewPost(xvcName,url,form,gameObject,new Action<XWWW>(XViewPostCallBack));
 	}
 
 	public void MoveCamera(string camera,Vector3 pos,Vector3 angle,float speed) {

@@ -11,15 +11,20 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public static class Kit {
-	/// <summary>A kit on a new GameObject, as the host makes it, with no views left from another test.</summary>
+	/// <summary>A kit joined with the renderer stand-in on a new GameObject, as the host makes it, with no views left from another test.</summary>
 	public static XViewKit New() {
 		XViewKit.ClearAll();
-		return new GameObject("kit").AddComponent<XViewKit>();
+		return new GameObject("kit").AddComponent<XViewRenderer>();
 	}
 
 	/// <summary>Runs frames until nothing waits (at most about 10 s).</summary>
 	public static void Frames() {
 		for(int i = 0; i < 1000 && MonoBehaviour.RunFrame(); i++) {}
+	}
+
+	/// <summary>A command list, with ' written for ".</summary>
+	public static string Cmds(string cmds) {
+		return "{\"cmds\":[" + cmds.Replace('\'','"') + "]}";
 	}
 
 	public static string TempDir() {
