@@ -40,8 +40,9 @@ public class XViewRenderer : XViewKit {
 	}
 
 	public override void SetRemoveTween(XHttpResponse xhr,bool isDestroy) {
+		GameObject root = GetXViewRoot(xhr.id);
 		if(isDestroy) SuperDestroyXView(xhr.id);
-		else if(GetXViewRoot(xhr.id) != null) GetXViewRoot(xhr.id).SetActive(false);
+		else if(root != null) root.SetActive(false);
 	}
 
 	public override void HideView(string id) { HideViewEx(id); }

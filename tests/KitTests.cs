@@ -111,7 +111,7 @@ public class KitTests {
 		XViewKit kit = Kit.New();
 		Input.location.lastData = new LocationInfo { latitude = 51.5f,longitude = -0.25f };
 
-		kit.ProcessCmds("{\"cmds\":[{\"cmd\":\"xSet\",\"key\":\"k\",\"value\":\"v\"},{\"cmd\":\"setUid\",\"uid\":\"u7\"},{\"cmd\":\"updateGPS\"}]}");
+		kit.ProcessCmds(Kit.Cmds("{'cmd':'xSet','key':'k','value':'v'},{'cmd':'setUid','uid':'u7'},{'cmd':'updateGPS'}"));
 
 		Assert.Equal(("v","u7",""),(XViewKit.xGet("k"),XViewKit.xGet("sys_uid"),XViewKit.xGet("unset")));
 		Assert.Equal(51.5f,XViewKit.xGetFloat("@sys_latitude"));
@@ -125,15 +125,15 @@ public class KitTests {
 		Camera camera = main.AddComponent<Camera>();
 		kit.uiCamera = new GameObject("UI Camera").AddComponent<Camera>();
 
-		kit.ProcessCmds("{\"cmds\":[{\"cmd\":\"moveCamera\",\"camera\":\"Main Camera\",\"pos\":\"10,0,-4\",\"angle\":\"0,90,0\",\"speed\":0.5},"
-			+ "{\"cmd\":\"closeGameCamera\"},{\"cmd\":\"addUICameraCull\",\"layer\":5}]}");
+		kit.ProcessCmds(Kit.Cmds("{'cmd':'moveCamera','camera':'Main Camera','pos':'10,0,-4','angle':'0,90,0','speed':0.5},"
+			+ "{'cmd':'closeGameCamera'},{'cmd':'addUICameraCull','layer':5}"));
 		for(int i = 0; i < 50; i++) kit.UpdateCamera();
 
 		Assert.True(Vector3.Distance(main.transform.localPosition,new Vector3(10,0,-4)) < 0.5f);
 		Assert.True(Vector3.Distance(main.transform.localEulerAngles,new Vector3(0,90,0)) < 0.5f);
 		Assert.False(camera.enabled);
 		Assert.Equal(1 << 5,kit.uiCamera.cullingMask);
-		kit.ProcessCmds("{\"cmds\":[{\"cmd\":\"openGameCamera\"},{\"cmd\":\"removeUICameraCull\"}]}");
+		kit.ProcessCmds(Kit.Cmds("{'cmd':'openGameCamera'},{'cmd':'removeUICameraCull'}"));
 		Assert.True(camera.enabled);
 		Assert.Equal(-1,kit.uiCamera.cullingMask);
 		UnityEngine.Object.Destroy(main);
