@@ -13,7 +13,7 @@ public class XViewKit:XApp {
     private Vector3 cameraAngleNew;
     private float cameraSpeed;
 	private GameObject cameraMove;
-	public static int cameraCullMask;
+	public static int cameraCullMask = -1;
 	public Camera uiCamera;
 	public static bool isWebViewInnerMode;
 	public static string ITEM_LABEL = "label";
@@ -336,10 +336,13 @@ public class XViewKit:XApp {
 			WWW www1 = WWW.LoadFromCacheOrDownload(xhr.xdown[index], int.Parse(xhr.xver[index]));
 			curDownWWW = www1;
             yield return www1;
-			if(www1.isDone) {
+			if(string.IsNullOrEmpty(www1.error)) {
 				xSet ("@" + xhr.xname[index] + "_ver",xhr.xver[index]);
 				xSet ("@" + xhr.xname[index] + "_url",xhr.xdown[index]);
 				www1.assetBundle.Unload (false);
+				xhr.donefiles++;
+			} else {
+				xSet("sys_xdown_error","1");
 				xhr.donefiles++;
 			}
 		} else {
@@ -356,13 +359,14 @@ public class XViewKit:XApp {
 				WWW www = new WWW (xhr.xdown[index]);
 				curDownWWW = www;
 				yield return www;
-				if(www.isDone) {
+				if(string.IsNullOrEmpty(www.error)) {
 					xhr.donefiles++;
 					xSaveDownloadFile(xfilename,www.bytes);
 					xSet ("@" + xfilename + "_ver",xhr.xver[index]);
 					if(isShowXViewDebug) xDebug ("xDownloadFileDone:" + xhr.xdown[index]);
 				} else {
 					xSet("sys_xdown_error","1");
+					xhr.donefiles++;
 				}			
 			} else if(!isPlainName) {
 				xSet("sys_xdown_error","1");
@@ -766,7 +770,8 @@ public class XViewKit:XApp {
     public static float xGetXviewItemFloat(string itm, string key)
     {
 		if(isShowXViewItemDebug) xDebug("xGetXviewItemFloat(key=" + key + "):" + itm);
-        int ptr = itm.IndexOf(key + "=");
+        Match m = Regex.Match(itm, "(?<!\\S)" + Regex.Escape(key) + "=");
+        int ptr = m.Success ? m.Index : -1;
         if (ptr >= 0)
         {
             itm = itm.Substring(ptr + 1 + key.Length);
@@ -833,7 +838,7 @@ public class XViewKit:XApp {
 		colors[0] = (Byte)System.Convert.ToInt32(color.Substring(0,2),16);
 		colors[1] = (Byte)System.Convert.ToInt32(color.Substring(2,2),16);
 		colors[2] = (Byte)System.Convert.ToInt32(color.Substring(4,2),16);
-		colors[3] = Byte.Parse(color.Substring(7));
+		colors[3] = (Byte)System.Convert.ToInt32(color.Substring(6,2),16);
 		return colors;
 	}
 
@@ -1227,6 +1232,6 @@ public class XViewKit:XApp {
 	}
 
 	public void RemoveUICameraCull() {
-		uiCamera.cullingMask = -1;
+		uiCamera.cullingMask = cameraCullMask;
 	}
 }

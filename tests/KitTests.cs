@@ -71,8 +71,9 @@ public class KitTests {
 	public void DownloadsAPagesFilesThenShowsIt() {
 		XViewKit kit = Kit.New();
 		Application.persistentDataPath = Kit.TempDir();
-		using TestServer server = new TestServer(path => "data of " + path);
-		string page = "id: dl\nxdown: " + server.url + "a.bin, " + server.url + "..\nxname: a, bad\nxver: 1, 1\n\n<label id=`t` />";
+		int gone = 0;
+		using TestServer server = new TestServer(path => path == "gone.bin" && gone++ == 0 ? null : "data of " + path);
+		string page = "id: dl\nxdown: " + server.url + "a.bin, " + server.url + ".., " + server.url + "gone.bin\nxname: a, bad, gone\nxver: 1, 1, 1\n\n<label id=`t` />";
 
 		kit.HttpResponseHandle(kit.xHttpResponseParser(page,"dl",true));
 		Assert.True(XViewKit.IsDownloading());
@@ -83,12 +84,15 @@ public class KitTests {
 		Assert.NotNull(XViewKit.GetXhr("dl"));
 		Assert.Equal("data of a.bin",File.ReadAllText(Path.Combine(Application.persistentDataPath,"a.bin")));
 		Assert.Equal("1",XViewKit.xGet("@a.bin_ver"));
+		Assert.False(File.Exists(Path.Combine(Application.persistentDataPath,"gone.bin")));
+		Assert.Equal("",XViewKit.xGet("@gone.bin_ver"));
 		Assert.Equal("1",XViewKit.xGet("sys_xdown_error"));
 
 		kit.HttpResponseHandle(kit.xHttpResponseParser(page.Replace("..","b.bin").Replace("id: dl","id: dl2"),"dl2",true));
 		Kit.Frames();
 		Assert.Equal(1,server.Hits("a.bin"));
 		Assert.Equal(1,server.Hits("b.bin"));
+		Assert.Equal(2,server.Hits("gone.bin"));
 		Assert.Equal("0",XViewKit.xGet("sys_xdown_error"));
 		Assert.NotNull(XViewKit.GetXhr("dl2"));
 	}
@@ -124,6 +128,7 @@ public class KitTests {
 		GameObject main = new GameObject("Main Camera");
 		Camera camera = main.AddComponent<Camera>();
 		kit.uiCamera = new GameObject("UI Camera").AddComponent<Camera>();
+		kit.uiCamera.cullingMask = 3;
 
 		kit.ProcessCmds(Kit.Cmds("{'cmd':'moveCamera','camera':'Main Camera','pos':'10,0,-4','angle':'0,90,0','speed':0.5},"
 			+ "{'cmd':'closeGameCamera'},{'cmd':'addUICameraCull','layer':5}"));
@@ -135,13 +140,13 @@ public class KitTests {
 		Assert.Equal(1 << 5,kit.uiCamera.cullingMask);
 		kit.ProcessCmds(Kit.Cmds("{'cmd':'openGameCamera'},{'cmd':'removeUICameraCull'}"));
 		Assert.True(camera.enabled);
-		Assert.Equal(-1,kit.uiCamera.cullingMask);
+		Assert.Equal(3,kit.uiCamera.cullingMask);
 		UnityEngine.Object.Destroy(main);
 	}
 
 	[Fact]
 	public void ReadsItemValuesAndColours() {
-		string itm = "id=`a b` x=3 y=4.5 clip=true";
+		string itm = "id=`a b` x=3 autoy=true y=4.5 clip=true";
 		Assert.Equal(("a b",3f,4.5f,0f),(XViewKit.xGetXviewItemString(itm,"id"),XViewKit.xGetXviewItemFloat(itm,"x"),XViewKit.xGetXviewItemFloat(itm,"y"),XViewKit.xGetXviewItemFloat(itm,"depth")));
 		Assert.True(XViewKit.xGetXviewItemBool(itm,"clip"));
 		Assert.Equal(new Vector3(1,-2,3),XViewKit.xGetXviewVector3("1,2,3"));
@@ -150,7 +155,7 @@ public class KitTests {
 		Assert.Equal(new byte[3],XViewKit.xGetColorByHex("f80"));
 		Assert.Equal(new Color32(255,128,0,64),XViewKit.xGetColorRGBAByHex("ff800040"));
 		Assert.Equal(new Color32(255,255,255,255),XViewKit.xGetColorRGBAByHex("ff8000"));
-		Assert.Equal(new byte[] { 255,128,0,200 },XViewKit.xGetEffectColorByHex("ff8000,200"));
+		Assert.Equal(new byte[] { 255,128,0,207 },XViewKit.xGetEffectColorByHex("ff8000cf"));
 	}
 
 	[Fact]

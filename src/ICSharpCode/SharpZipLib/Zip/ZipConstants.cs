@@ -23,7 +23,7 @@ namespace ICSharpCode.SharpZipLib.Zip
 		/// <summary>
 		/// The data is BZip2 compressed - unsupported by #Zip
 		/// </summary>
-		BZip2 = 11,
+		BZip2 = 12,
 		
 		/// <summary>
 		/// WinZip special for AES encryption, now so far unsupported by #Zip
