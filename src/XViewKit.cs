@@ -411,7 +411,7 @@ public class XViewKit:XApp {
 		if(isShowXViewDebug) xDebug(">> OpenAssetFile:" + path + "/" + assetfile);
 		UnityEngine.Object xviewTxt = xLoadObject(path,assetfile);
 		if(xviewTxt != null) {
-			String content = xLoadObject(path,assetfile).ToString();
+			String content = xviewTxt.ToString();
 			Parse(content,assetfile,isCache);
 		} else {
 			if(isShowXViewDebug) xDebug("Can't find file:" + assetfile);
@@ -819,7 +819,7 @@ public class XViewKit:XApp {
 	public static Color32 xGetColorRGBAByHex(string color) {
 		if(color.Length < 8) { 
 			if(isShowXViewDebug) xDebug("xGetColorByHex Error: Format Error(" + color + ")!");
-			return (Color32)Color.white; 
+			return Color.white; 
 		}
 		Byte[] colors = new Byte[4];
 		colors[0] = (Byte)System.Convert.ToInt32(color.Substring(0,2),16);
